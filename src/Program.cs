@@ -35,8 +35,13 @@ public partial class Program
 			}
 		});
 		services.AddTransient<JwtTokenMessageHandler>();
-		// A null exception keeps failed replies as ApiResponse, so GalaretkaService maps them.
-		var refitSettings = new RefitSettings { ExceptionFactory = _ => ValueTask.FromResult<Exception?>(null) };
+		// Failed replies stay ApiResponses for GalaretkaService to map, and a failure to send is
+		// thrown to it as it was, not wrapped.
+		var refitSettings = new RefitSettings
+		{
+			ExceptionFactory = _ => ValueTask.FromResult<Exception?>(null),
+			TransportExceptionFactory = (_, exception, _) => exception
+		};
 		services.AddRefitGeneratedClient<IGalaretkaApi>(refitSettings)
 			.ConfigureHttpClient((provider, client) => client.BaseAddress = new Uri(provider.GetRequiredService<IConfiguration>().GetValue<string>("GalaretkaManagerApiUri")!))
 			.AddHttpMessageHandler<JwtTokenMessageHandler>();
