@@ -134,10 +134,12 @@ public class Login : ComponentBase
 		builder.CloseElement();
 		builder.AddMarkupContent(46, "\n\t\t\t\t\t\t");
 		
-		// This button has no type or handler and sits inside the login form, so in HTML it submits
-		// the login form rather than calling HandleRegisterValidSubmit.
+		// A plain button inside the login form: it registers the typed name and password without
+		// submitting the form.
 		builder.OpenElement(47, "button");
 		builder.AddAttribute(48, "class", "btn btn-outline-primary btn-sm");
+		builder.AddAttribute(57, "type", "button");
+		builder.AddAttribute(58, "onclick", EventCallback.Factory.Create(this, HandleRegisterValidSubmit));
 		if (loadingRegister)
 		{
 			builder.AddMarkupContent(49, "<span class=\"spinner-border spinner-border-sm mr-1\"></span>");
@@ -194,6 +196,8 @@ public class Login : ComponentBase
 	private async Task HandleRegisterValidSubmit()
 	{
 		loadingRegister = true;
+		registerUserRequest.UserName = userTokenRequest.UserName;
+		registerUserRequest.Password = userTokenRequest.Password;
 		
 		registerUserResponse = await GalaretkaService.RegisterUser(registerUserRequest);
 		
