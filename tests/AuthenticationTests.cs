@@ -4,7 +4,6 @@ using Bunit;
 using GalaretkaManagerUI.Authentication;
 using GalaretkaManagerUI.Components;
 using GalaretkaManagerUI.Constants;
-using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace GalaretkaManagerUI.Tests;
@@ -100,7 +99,7 @@ public class AuthenticationTests : UiTestContext
 	{
 		await StoreToken(Jwt(new { role, exp = UnixTimeIn(TimeSpan.FromHours(1)) }));
 
-		var options = Render<CascadingAuthenticationState>(parameters => parameters.AddChildContent<CreateUserOptions>());
+		var options = RenderWithAuthenticationState<CreateUserOptions>();
 
 		options.WaitForAssertion(() => Assert.Equal(offered, string.Join(" ", options.FindAll("option").Select(option => option.TextContent))));
 	}

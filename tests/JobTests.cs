@@ -1,9 +1,9 @@
 using Bunit;
+using GalaretkaManagerShared.Enums;
 using GalaretkaManagerShared.V1_0.Models;
 using GalaretkaManagerUI.Components;
 using GalaretkaManagerUI.Constants;
 using GalaretkaManagerUI.Pages;
-using Microsoft.AspNetCore.Components.Authorization;
 
 namespace GalaretkaManagerUI.Tests;
 
@@ -12,25 +12,22 @@ namespace GalaretkaManagerUI.Tests;
 /// </summary>
 public class JobTests : UiTestContext
 {
-	private IRenderedComponent<App> OpenLoginForm(string userName, string password)
+	private async Task<IRenderedComponent<App>> OpenLoginForm(string userName, string password)
 	{
 		var app = Render<App>();
 		app.WaitForAssertion(() => Assert.Equal("http://localhost/login", Navigation.Uri));
 		app.WaitForElement("input[type=password]");
-		app.FindAll("input")[0].Change(userName);
-		app.FindAll("input")[1].Change(password);
+		await app.FindAll("input")[0].ChangeAsync(userName);
+		await app.FindAll("input")[1].ChangeAsync(password);
 		return app;
 	}
-
-	private IRenderedComponent<CascadingAuthenticationState> RenderSignedIn<TComponent>() where TComponent : Microsoft.AspNetCore.Components.IComponent =>
-		Render<CascadingAuthenticationState>(parameters => parameters.AddChildContent<TComponent>());
 
 	[Fact]
 	public async Task SignInStoresTheTokenAndGoesHome()
 	{
-		var app = OpenLoginForm("root", "root");
+		var app = await OpenLoginForm("root", "root");
 
-		app.Find("form").Submit();
+		await app.Find("form").SubmitAsync();
 
 		app.WaitForAssertion(() => Assert.Contains("Kill zomboid server", app.Markup));
 		Assert.Equal("http://localhost/", Navigation.Uri);
@@ -38,22 +35,22 @@ public class JobTests : UiTestContext
 	}
 
 	[Fact]
-	public void SignInWithWrongPasswordSaysUnauthorized()
+	public async Task SignInWithWrongPasswordSaysUnauthorized()
 	{
-		var app = OpenLoginForm("root", "wrong");
+		var app = await OpenLoginForm("root", "wrong");
 
-		app.Find("form").Submit();
+		await app.Find("form").SubmitAsync();
 
 		app.WaitForAssertion(() => Assert.Equal("Unauthorized", app.Find(".alert-danger").TextContent));
 	}
 
 	[Fact]
-	public void SignInWithEmptyFieldsShowsWhatIsMissingAndSendsNothing()
+	public async Task SignInWithEmptyFieldsShowsWhatIsMissingAndSendsNothing()
 	{
 		PrimaryHandler = new ReplyHandler(() => throw new HttpRequestException("sent"));
-		var app = OpenLoginForm("", "");
+		var app = await OpenLoginForm("", "");
 
-		app.Find("form").Submit();
+		await app.Find("form").SubmitAsync();
 
 		Assert.Equal(2, app.FindAll(".validation-message").Count);
 		Assert.Empty(app.FindAll(".alert"));
@@ -62,15 +59,15 @@ public class JobTests : UiTestContext
 	[Fact]
 	public async Task RegisterCreatesANormalUserWhoCanThenSignIn()
 	{
-		var app = OpenLoginForm("newcomer", "secret");
+		var app = await OpenLoginForm("newcomer", "secret");
 		var register = app.FindAll("button").Single(button => button.TextContent.Contains("Register"));
 
-		register.Click();
+		await register.ClickAsync();
 		app.WaitForAssertion(() => Assert.Equal("User newcomer created as Normal", app.Find(".alert-info").TextContent));
 		Assert.Null(await Storage.GetItemAsync<string>(Token.AuthTokenKey));
-		register.Click();
+		await register.ClickAsync();
 		app.WaitForAssertion(() => Assert.Equal("User newcomer already exists", app.Find(".alert-danger").TextContent));
-		app.Find("form").Submit();
+		await app.Find("form").SubmitAsync();
 
 		app.WaitForAssertion(() => Assert.Equal("http://localhost/", Navigation.Uri));
 	}
@@ -91,11 +88,11 @@ public class JobTests : UiTestContext
 	public async Task UsersTableListsTheUsersAndRefreshReloadsThem()
 	{
 		await SignIn();
-		var table = RenderSignedIn<UsersTable>();
+		var table = RenderWithAuthenticationState<UsersTable>();
 		table.WaitForAssertion(() => Assert.Contains("root", table.Find("tbody").TextContent));
 
 		await Service.RegisterUser(new RegisterUserRequest { UserName = "latecomer", Password = "secret" });
-		table.Find("button.float-end").Click();
+		await table.Find("button.float-end").ClickAsync();
 
 		table.WaitForAssertion(() => Assert.Contains("latecomer", table.Find("tbody").TextContent));
 	}
@@ -104,13 +101,13 @@ public class JobTests : UiTestContext
 	public async Task AdminDeletesAUserFromTheTable()
 	{
 		await SignIn();
-		await Service.CreateUser(new CreateUserRequest { UserName = "admin", Password = "secret", Role = GalaretkaManagerShared.Enums.UserRole.Admin });
+		await Service.CreateUser(new CreateUserRequest { UserName = "admin", Password = "secret", Role = UserRole.Admin });
 		await Service.RegisterUser(new RegisterUserRequest { UserName = "leaver", Password = "secret" });
 		await SignIn("admin", "secret");
-		var table = RenderSignedIn<UsersTable>();
+		var table = RenderWithAuthenticationState<UsersTable>();
 		table.WaitForAssertion(() => Assert.Contains("leaver", table.Find("tbody").TextContent));
 
-		table.FindAll("tr").Single(row => row.TextContent.Contains("leaver")).QuerySelector("button")!.Click();
+		await table.FindAll("tr").Single(row => row.TextContent.Contains("leaver")).QuerySelector("button")!.ClickAsync();
 
 		table.WaitForAssertion(() => Assert.DoesNotContain("leaver", table.Find("tbody").TextContent));
 		Assert.Equal("User leaver deleted", table.Find(".alert-info").TextContent);
@@ -120,18 +117,18 @@ public class JobTests : UiTestContext
 	public async Task CreateUserAddsTheUserOrSaysWhyNot()
 	{
 		await SignIn();
-		var page = RenderSignedIn<Users>();
+		var page = RenderWithAuthenticationState<Users>();
 		page.WaitForElement("select");
 
-		page.FindAll("input")[0].Change("helper");
-		page.FindAll("input")[1].Change("secret");
-		page.Find("select").Change("Privilaged");
-		page.Find("form").Submit();
+		await page.FindAll("input")[0].ChangeAsync("helper");
+		await page.FindAll("input")[1].ChangeAsync("secret");
+		await page.Find("select").ChangeAsync("Privilaged");
+		await page.Find("form").SubmitAsync();
 		page.WaitForAssertion(() => Assert.Equal("User helper created as Privilaged", page.Find(".card-body form .alert-info").TextContent));
-		page.Find("button.float-end").Click();
+		await page.Find("button.float-end").ClickAsync();
 		page.WaitForAssertion(() => Assert.Contains("helper", page.Find("tbody").TextContent));
 
-		page.Find("form").Submit();
+		await page.Find("form").SubmitAsync();
 		page.WaitForAssertion(() => Assert.Equal("User helper already exists", page.Find(".card-body form .alert-danger").TextContent));
 	}
 
@@ -139,9 +136,9 @@ public class JobTests : UiTestContext
 	public async Task KillZomboidOnTheHomePageShowsTheAnswer()
 	{
 		await SignIn();
-		var home = RenderSignedIn<Home>();
+		var home = RenderWithAuthenticationState<Home>();
 
-		home.WaitForElement("button").Click();
+		await home.WaitForElement("button").ClickAsync();
 
 		home.WaitForAssertion(() => Assert.Equal("The Zomboid server is killed", home.Find(".alert-info").TextContent));
 	}

@@ -57,6 +57,9 @@ public abstract class UiTestContext : BunitContext
 
 	protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
 
+	protected IRenderedComponent<CascadingAuthenticationState> RenderWithAuthenticationState<TComponent>() where TComponent : IComponent =>
+		Render<CascadingAuthenticationState>(parameters => parameters.AddChildContent<TComponent>());
+
 	protected static long UnixTimeIn(TimeSpan span) => DateTimeOffset.UtcNow.Add(span).ToUnixTimeSeconds();
 
 	/// <summary>
