@@ -50,7 +50,7 @@ public class CreateUser : ComponentBase
 		builder.AddAttribute(7, "class", "card-body");
 		builder.OpenComponent<EditForm>(8);
 		builder.AddAttribute(9, "Model", createUserRequest);
-		builder.AddAttribute(10, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(HandleValidSubmitCreateUser)));
+		builder.AddAttribute(10, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, HandleValidSubmitCreateUser));
 		builder.AddAttribute(11, "ChildContent", (RenderFragment<EditContext>)(_ => BuildCreateUserForm));
 		builder.CloseComponent();
 		builder.CloseElement();

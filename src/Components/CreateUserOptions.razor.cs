@@ -17,7 +17,7 @@ public class CreateUserOptions : ComponentBase
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{
 		builder.OpenElement(0, "option");
-		builder.AddAttribute(1, "value", (object)UserRole.Normal);
+		builder.AddAttribute(1, "value", UserRole.Normal);
 		builder.AddContent(2, "Normal");
 		builder.CloseElement();
 		builder.AddMarkupContent(3, "\n");
@@ -29,7 +29,7 @@ public class CreateUserOptions : ComponentBase
 		builder.AddAttribute(6, "ChildContent", (RenderFragment<AuthenticationState>)(_ => optionBuilder =>
 		{
 			optionBuilder.OpenElement(7, "option");
-			optionBuilder.AddAttribute(8, "value", (object)UserRole.Privilaged);
+			optionBuilder.AddAttribute(8, "value", UserRole.Privilaged);
 			optionBuilder.AddContent(9, "Privilaged");
 			optionBuilder.CloseElement();
 		}));
@@ -41,7 +41,7 @@ public class CreateUserOptions : ComponentBase
 		builder.AddAttribute(13, "ChildContent", (RenderFragment<AuthenticationState>)(_ => optionBuilder =>
 		{
 			optionBuilder.OpenElement(14, "option");
-			optionBuilder.AddAttribute(15, "value", (object)UserRole.Admin);
+			optionBuilder.AddAttribute(15, "value", UserRole.Admin);
 			optionBuilder.AddContent(16, "Admin");
 			optionBuilder.CloseElement();
 		}));

@@ -77,7 +77,7 @@ public class Login : ComponentBase
 		builder.AddAttribute(12, "Model", userTokenRequest);
 		// Only fires after DataAnnotations validation passes, so empty or invalid fields never
 		// reach the service.
-		builder.AddAttribute(13, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(HandleLoginValidSubmit)));
+		builder.AddAttribute(13, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, HandleLoginValidSubmit));
 		builder.AddAttribute(14, "ChildContent", (RenderFragment<EditContext>)(_ => BuildLoginForm));
 		builder.CloseComponent();
 		builder.CloseElement();
